@@ -1,0 +1,99 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using SELMEMEX.zajednicki;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using static Autodesk.Revit.DB.SpecTypeId;
+
+namespace SELMEMEX.MatchPipeElevation
+{
+    public partial class MatchPipeElWindow : Window
+    {
+
+        public UIDocument _uidoc { get; }
+        public Document _doc { get; }
+        public UIApplication _uiapp { get; }
+        public View _view { get; }
+        public Pipe _referencePipe { get; }
+        public List<Pipe> _selectedPipes { get; }
+        public ElementId _pipeElevationId { get; }
+
+        public MatchPipeElWindow(UIApplication uiapp, UIDocument uidoc, Document doc, View view, Pipe referencePipe, ElementId pipeElevationId)
+        {
+            _uiapp = uiapp;
+            _uidoc = uidoc;
+            _doc = doc;
+            _view = view;
+            _referencePipe = referencePipe;
+            _pipeElevationId = pipeElevationId;
+            InitializeComponent();
+            CenterToRevit(_uiapp);
+        }
+        private void topRadioChecked(object sender, RoutedEventArgs e)
+        {
+            RadioButton radioButton = sender as RadioButton;
+            if (radioButton != null && radioButton.IsChecked == true)
+            {
+                double top = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsDouble();
+                String topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsValueString();
+
+                this.elLabel.Content = topString;
+            }
+        }
+        private void centerlineRadioChecked(object sender, RoutedEventArgs e)
+        {
+            RadioButton radioButton = sender as RadioButton;
+            if (radioButton != null && radioButton.IsChecked == true)
+            {
+                double cl = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble();
+                String topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsValueString();
+
+                this.elLabel.Content = topString;
+            }
+        }
+        private void bopRadioChecked(object sender, RoutedEventArgs e)
+        {
+            double bop = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsDouble();
+            String bopString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsValueString();
+
+            this.elLabel.Content = bopString;
+        }
+        //centralizacija svih UI maticnom programu
+        public void CenterToRevit(UIApplication uiapp)
+        {
+            var mainWindowRect = new WindowInteropHelper(this);
+            mainWindowRect.Owner = uiapp.MainWindowHandle;
+            this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+        }
+
+        private void pipesToElevateBtn(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+            if (centerline.IsChecked == true)
+            {
+                double cl = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble();
+
+                MatchPipeElevGenerator.AlignCenterline(_uidoc, _doc, cl, _pipeElevationId);
+            }
+            else if (bop.IsChecked == true)
+            {
+                double bop = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsDouble();
+                MatchPipeElevGenerator.AlignBOP(_uidoc, _doc, bop, _pipeElevationId);
+            }
+            else if (top.IsChecked == true)
+            {
+                double top = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsDouble();
+                MatchPipeElevGenerator.AlignTOP(_uidoc, _doc, top, _pipeElevationId);
+            }
+        }
+
+    }
+
+
+
+
+}
