@@ -48,7 +48,7 @@ namespace SELMEMEX.TagBranch
                 //Filters
                 Selection sel = uidoc.Selection;
                 Reference spotElevRef = sel.PickObject(ObjectType.Element,
-                     new SelectionFiltersGen.SpotDimensionFilter(), "Select Spot Elevation Dimension on branch");
+                     new SelectionFilters.SelectionFiltersGen.SpotDimensionFilter(), "Select Spot Elevation Dimension on branch");
                 // The selection filter limits the pick to spot dimensions, which keeps the cast
                 // from returning null in normal use.
                 SpotDimension spotDimension = doc.GetElement(spotElevRef) as SpotDimension;
