@@ -35,6 +35,11 @@ namespace RevitHost
                 Result result = command.Execute(new ExternalCommandData(doc), ref message, new ElementSet());
                 Console.WriteLine("Result: " + result + (message == "" ? "" : ", message: " + message));
             }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                // As in Revit, a pick cancelled inside a command that does not catch it cancels the command.
+                Console.WriteLine("Result: Cancelled");
+            }
             catch (Exception ex)
             {
                 // A command that opens a WPF dialog cannot run under Mono, which has no WPF.

@@ -300,7 +300,7 @@ namespace SELMEMEX.TagBranch
 
             double maxRightDirectionValue = 0;
 
-            string tagFamily = pipeTag.Name;
+            string tagFamily = pipeTag.Family.Name;
             TagTextDim tagTextDim = TextSizeFromFamily(uiapp, tagFamily);
             int globalScale = view.Scale;
             // Text size read from the family is multiplied by the view scale to get model units.

@@ -33,10 +33,10 @@ namespace SELMEMEX.Tests
         public Pipe Pipe(double x0, double y0, double x1, double y1, double z = 9, double diameterMm = 50, string system = "CW", Level level = null) =>
             new Pipe(Doc, level ?? Level, Line.CreateBound(new XYZ(x0, y0, z), new XYZ(x1, y1, z)), diameterMm * Mm, system, system);
 
-        /// <summary>A tag family and its one type of the same name, whose text is the given size on paper.</summary>
+        /// <summary>A tag family and its one type, whose text is the given size on paper.</summary>
         public FamilySymbol TagType(string name, double width = 0.02, double height = 0.008)
         {
-            var family = new Family(Doc, name);
+            var family = new Family(Doc, name + " family");
             new TextElement(Doc.EditFamily(family), width, height);
             return new FamilySymbol(Doc, family, name);
         }
