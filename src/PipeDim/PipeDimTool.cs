@@ -31,8 +31,8 @@ namespace SELMEMEX.PipeDim
             {
                 // sve kote visine u aktivnom pogledu
                 List<SpotDimension> spotDimensions = new FilteredElementCollector(doc, view.Id)
-                    .OfClass(typeof(SpotDimension))
                     .OfCategory(BuiltInCategory.OST_SpotElevations)
+                    .WhereElementIsNotElementType()
                     .Cast<SpotDimension>()
                     .ToList();
 

@@ -42,14 +42,14 @@ namespace Autodesk.Revit.DB
     {
         public static readonly ElementId InvalidElementId = new ElementId(-1L);
 
-        public ElementId(long id)
+        internal ElementId(long id)
         {
             Value = id;
         }
 
         public ElementId(BuiltInCategory category) : this((long)category) { }
 
-        public long Value { get; }
+        internal long Value { get; }
 
         public bool Equals(ElementId other) => !(other is null) && other.Value == Value;
         public override bool Equals(object obj) => Equals(obj as ElementId);

@@ -106,22 +106,19 @@ namespace Autodesk.Revit.DB
 
     public class Transform
     {
+        private readonly XYZ origin, basisX, basisY, basisZ;
+
         internal Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
         {
-            Origin = origin;
-            BasisX = basisX;
-            BasisY = basisY;
-            BasisZ = basisZ;
+            this.origin = origin;
+            this.basisX = basisX;
+            this.basisY = basisY;
+            this.basisZ = basisZ;
         }
 
         internal static Transform Identity => new Transform(new XYZ(), new XYZ(1, 0, 0), new XYZ(0, 1, 0), XYZ.BasisZ);
 
-        public XYZ Origin { get; }
-        public XYZ BasisX { get; }
-        public XYZ BasisY { get; }
-        public XYZ BasisZ { get; }
-
-        public XYZ OfPoint(XYZ point) => Origin + point.X * BasisX + point.Y * BasisY + point.Z * BasisZ;
+        public XYZ OfPoint(XYZ point) => origin + point.X * basisX + point.Y * basisY + point.Z * basisZ;
     }
 
     public class BoundingBoxXYZ

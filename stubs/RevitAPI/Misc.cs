@@ -13,10 +13,7 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        public TransactionMode Mode { get; }
     }
 }
 
