@@ -92,6 +92,10 @@ namespace SELMEMEX.AlignSection
           }
         }
       }
+      catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+      {
+        return Result.Cancelled;
+      }
       catch (Exception ex)
       {
         message = ex.Message;

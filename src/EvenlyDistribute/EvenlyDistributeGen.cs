@@ -125,11 +125,11 @@ namespace SELMEMEX.EvenlyDistribute
                             Curve cevCL = GetPipeCenterline(pipe);
                             IntersectionResult intRes = cevCL.Project(point1);
                             double shortestDistance = intRes.Distance;
-                            // In a section the Y component is dropped and both points take the Z
-                            // of the reference point. The move is then purely along X.
-                            XYZ point1Flat = new XYZ(point1.X, 0, point1.Z);
+                            // In a section both points are projected onto the view plane, so the
+                            // move stays in that plane, across or up the view.
+                            XYZ point1Flat = point1 - point1.DotProduct(view.ViewDirection) * view.ViewDirection;
                             XYZ point2 = intRes.XYZPoint;
-                            XYZ point2Flat = new XYZ(point2.X, 0, point1.Z);
+                            XYZ point2Flat = point2 - point2.DotProduct(view.ViewDirection) * view.ViewDirection;
                             pointDist.distance = shortestDistance;
                             pointDist.startMovePoint = point1Flat;
                             pointDist.endMovePoint = point2Flat;
@@ -223,15 +223,15 @@ namespace SELMEMEX.EvenlyDistribute
             return translationVector;
         }
         /// <summary>
-        /// Tests the side in plan. The side vector is Z crossed with the direction toward the
-        /// reference end, and a negative dot product counts as right. Points within tol of the line
+        /// Tests the side in plan. The side vector is Z crossed with the reference pipe's
+        /// direction, and a negative dot product counts as right. Points within tol of the line
         /// return false.
         /// </summary>
         public static bool IsItRight (XYZ pRef, XYZ pTarget, Pipe referentPipe, double tol = 0.001)
         {
             Curve refLocation = GetPipeCenterline(referentPipe);
             XYZ targetDirection = pTarget - pRef;
-            XYZ refDirection = (refLocation.GetEndPoint(1) - pRef).Normalize();
+            XYZ refDirection = (refLocation.GetEndPoint(1) - refLocation.GetEndPoint(0)).Normalize();
             // If the reference direction is vertical, this cross product has zero length. Its side
             // is then undefined.
             XYZ rightDir = XYZ.BasisZ.CrossProduct(refDirection).Normalize();
@@ -255,7 +255,7 @@ namespace SELMEMEX.EvenlyDistribute
             XYZ viewNormal = view.ViewDirection.Normalize();
 
             // In-plane direction of the reference curve
-            XYZ refCurveDir = refCurve.GetEndPoint(1) - pRef;
+            XYZ refCurveDir = refCurve.GetEndPoint(1) - refCurve.GetEndPoint(0);
             // Removes the part of the vector along the view direction, so only its in-plane
             // direction counts.
             refCurveDir -= refCurveDir.DotProduct(viewNormal) * viewNormal;

@@ -39,7 +39,7 @@ namespace SELMEMEX.EvenlyDistribute
 
                 Selection sel = uidoc.Selection;
                 // Cancelling this pick throws an exception, which the catch below reports as a
-                // failed command.
+                // cancelled command.
                 Reference pipeRef = sel.PickObject(ObjectType.Element, new SelectionFilters.SelectionFiltersGen.PipeSelectionFilter(), "Select pipe that will keep position");
                 Pipe refPipe = doc.GetElement(pipeRef) as Pipe;
                 // Selection of Pipes to be distributed evenly
@@ -71,6 +71,10 @@ namespace SELMEMEX.EvenlyDistribute
                 // Load the window.
 
                 window.ShowDialog();
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
             }
             catch (Exception ex)
             {

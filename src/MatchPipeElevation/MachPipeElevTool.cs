@@ -29,9 +29,12 @@ namespace SELMEMEX.MatchPipeElevation
                 MatchPipeElWindow window = new MatchPipeElWindow(uiapp, uidoc, doc, view, referencePipe, levelId);
                 window.ShowDialog();
             }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
             catch (Exception ex)
             {
-                // A cancelled pick is reported as Failed with its message.
                 message = ex.Message;
                 return Result.Failed;
             }

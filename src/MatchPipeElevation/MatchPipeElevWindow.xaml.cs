@@ -39,7 +39,7 @@ namespace SELMEMEX.MatchPipeElevation
             if (radioButton != null && radioButton.IsChecked == true)
             {
                 double top = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsDouble();
-                String topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsValueString();
+                string topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsValueString();
 
                 this.elLabel.Content = topString;
             }
@@ -50,7 +50,7 @@ namespace SELMEMEX.MatchPipeElevation
             if (radioButton != null && radioButton.IsChecked == true)
             {
                 double cl = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble();
-                String topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsValueString();
+                string topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsValueString();
 
                 this.elLabel.Content = topString;
             }
@@ -58,7 +58,7 @@ namespace SELMEMEX.MatchPipeElevation
         private void bopRadioChecked(object sender, RoutedEventArgs e)
         {
             double bop = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsDouble();
-            String bopString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsValueString();
+            string bopString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsValueString();
 
             this.elLabel.Content = bopString;
         }

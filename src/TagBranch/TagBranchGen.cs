@@ -344,8 +344,8 @@ namespace SELMEMEX.TagBranch
                 // crop state is then restored.
                 if (firstTagMove == null) //SECTION
                 {
-                    // Only the reference is cleared. The tag created first is not deleted and
-                    // stays in the document.
+                    // The tag created first is deleted, so the pipe keeps only the new one.
+                    doc.Delete(firstPipeTag.Id);
                     firstPipeTag = null;
 
 
@@ -393,9 +393,17 @@ namespace SELMEMEX.TagBranch
                     IndependentTag generatedTag = TagGen(doc, view, ptDist.Pipe, pozicija, pipeTag);                    
 
                     BoundingBoxXYZ genTagBox = generatedTag.get_BoundingBox(view);
-                    // For later tags a null result is added to the list without being retried, and
-                    // the alignment loop below would then fail on it.
                     TagMoveData genTagMove = tagMoveDataGen(view, generatedTag); //inf za sortiranje
+                    // A later tag outside the active crop is measured with the crop turned off, as
+                    // the first one is, and the crop state is then restored.
+                    if (genTagMove == null && view.CropBoxActive)
+                    {
+                        bool cropVisible = view.CropBoxVisible;
+                        view.CropBoxActive = false;
+                        genTagMove = tagMoveDataGen(view, generatedTag);
+                        view.CropBoxActive = true;
+                        view.CropBoxVisible = cropVisible;
+                    }
 
                     tagMoveData.Add(genTagMove);
                     size++;
@@ -503,15 +511,20 @@ namespace SELMEMEX.TagBranch
             if (selectedFamily?.Name != null)
             {
                 Document famDoc = doc.EditFamily(selectedFamily);
-
-                var textElems = new FilteredElementCollector(famDoc)
-            .OfClass(typeof(TextElement))
-            .Cast<TextElement>();
-                // Max() throws if the family contains no text elements.
-                maxTextHeigth = textElems.Select(l => l.Height).Max();
-                maxTextWidth = textElems.Select(l => l.Width).Max();
-
-                famDoc.Close(false);
+                try
+                {
+                    var textElems = new FilteredElementCollector(famDoc)
+                .OfClass(typeof(TextElement))
+                .Cast<TextElement>();
+                    // Max() throws if the family contains no text elements.
+                    maxTextHeigth = textElems.Select(l => l.Height).Max();
+                    maxTextWidth = textElems.Select(l => l.Width).Max();
+                }
+                finally
+                {
+                    // The family document is closed even when reading the text sizes throws.
+                    famDoc.Close(false);
+                }
             }
 
             tgDim.Height = maxTextHeigth;

@@ -119,10 +119,12 @@ namespace SELMEMEX.TagBranch
                 branchTab.ShowDialog();
 
             }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                return Result.Cancelled;
+            }
             catch (Exception ex)
             {
-                // Cancelling a pick also ends up here, so the cancel is reported as Failed with
-                // the exception's message.
                 message = ex.Message;
                 return Result.Failed;
             }

@@ -35,7 +35,7 @@ namespace SELMEMEX.Tests
         }
 
         [Fact]
-        public void AlignSection_RefusesA3DViewAndReportsACancelledPickAsFailed()
+        public void AlignSection_RefusesA3DViewAndEndsQuietlyOnACancelledPick()
         {
             var pipe = host.Pipe(0, 0, 10, 0);
             var section = new ViewSection(host.Doc, new XYZ(5, -5, 8), new XYZ(1, 0, 0));
@@ -46,8 +46,8 @@ namespace SELMEMEX.Tests
             Assert.Equal(5, section.Origin.X);
 
             host.Doc.ActiveView = host.Plan;
-            Assert.Equal(Result.Failed, host.Run(new AlignSectionTool(), out string message, ""));
-            Assert.Contains("cancelled", message);
+            Assert.Equal(Result.Cancelled, host.Run(new AlignSectionTool(), out string message, ""));
+            Assert.Equal("", message);
         }
 
         [Fact]

@@ -37,6 +37,22 @@ namespace SELMEMEX.Tests
         }
 
         [Fact]
+        public void EvenlyDistribute_InASection_SpacesStackedPipesInTheViewPlane()
+        {
+            var section = new ViewSection(host.Doc, new XYZ(0, 0, 0), new XYZ(1, 0, 0));
+            var reference = host.Pipe(0, 0, 30, 0);
+            var above = host.Pipe(0, 0, 30, 0, z: 10.2);
+            var below = host.Pipe(0, 0, 30, 0, z: 7);
+
+            EvenlyDistributeGen.EvenlyDistribute(host.Doc, section, new List<Pipe> { reference, above, below }, reference, 500 * Host.Mm);
+
+            Assert.Equal(9, Host.Start(reference).Z, 9);
+            Assert.Equal(9 + 500 * Host.Mm, Host.Start(above).Z, 9);
+            Assert.Equal(9 - 500 * Host.Mm, Host.Start(below).Z, 9);
+            Assert.Equal(0, Host.Start(below).Y, 9);
+        }
+
+        [Fact]
         public void AlignPipeElevation_PickedPipesTakeTheReferenceTopCentreOrBottomAndLevel()
         {
             var upper = new Level(host.Doc, "Level 2", 10);

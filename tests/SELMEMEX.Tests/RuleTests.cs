@@ -31,6 +31,8 @@ namespace SELMEMEX.Tests
             Assert.True(EvenlyDistributeGen.IsItRight(onReference, new XYZ(5, -1, 9), reference));
             Assert.False(EvenlyDistributeGen.IsItRight(onReference, new XYZ(5, 1, 9), reference));
             Assert.False(EvenlyDistributeGen.IsItRight(onReference, new XYZ(5, -0.0005, 9), reference));
+            // The nearest point can be the reference's own end, as for pipes converging towards it.
+            Assert.True(EvenlyDistributeGen.IsItRight(new XYZ(30, 0, 9), new XYZ(30, -1, 9), reference));
         }
 
         [Fact]
@@ -44,6 +46,7 @@ namespace SELMEMEX.Tests
 
             Assert.True(EvenlyDistributeGen.IsRightOfInSection(section, across, onReference, new XYZ(8, 0, 8)));
             Assert.False(EvenlyDistributeGen.IsRightOfInSection(section, across, onReference, new XYZ(8, 0, 10)));
+            Assert.True(EvenlyDistributeGen.IsRightOfInSection(section, across, new XYZ(30, 0, 9), new XYZ(30, 0, 8)));
             Assert.False(EvenlyDistributeGen.IsRightOfInSection(section, across, onReference, new XYZ(8, 0.5, 8)));
             Assert.False(EvenlyDistributeGen.IsRightOfInSection(section, along, onReference, new XYZ(8, 0, 8)));
         }

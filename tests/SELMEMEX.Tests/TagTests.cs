@@ -79,6 +79,28 @@ namespace SELMEMEX.Tests
         }
 
         [Fact]
+        public void BranchTags_OutsideTheCropOfASection_OneTagAPipeAlignedToTheSpotElevation()
+        {
+            var section = new ViewSection(host.Doc, new XYZ(0, -5, 5), new XYZ(1, 0, 0)) { Scale = 50 };
+            using (var t = new Transaction(host.Doc, "Crop"))
+            {
+                t.Start();
+                section.CropBoxActive = true;
+                t.Commit();
+            }
+            var main = host.Pipe(0, -10, 0, 10);
+            var branch = host.Pipe(1, -10, 1, 10);
+            var spot = new SpotDimension(host.Doc, section, main, new XYZ(12, 0, 9), new XYZ(11, 0, 10), new XYZ(14, 0, 10));
+
+            var pipes = TagBranchGen.PipesTagData(host.Doc, section, new List<Pipe> { main, branch }, main);
+            TagBranchGen.BranchTagGenerator(host.Doc, new UIApplication(host.Doc), section, pipes, spot, tagType, 0, 0, 0, 0, false);
+
+            Assert.Equal(14 - TagWidth / 2, OnlyTag(main).TagHeadPosition.X, 9);
+            Assert.Equal(14 - TagWidth / 2, OnlyTag(branch).TagHeadPosition.X, 9);
+            Assert.True(section.CropBoxActive);
+        }
+
+        [Fact]
         public void PipeSizeTag_TagsThePipeOfEachSpotElevationOnce_EvenWhenRunAgain()
         {
             var a = host.Pipe(0, 0, 30, 0);
