@@ -10,11 +10,10 @@ namespace SELMEMEX.MatchPipeElevation
 {
     class MatchPipeElevGenerator
     {
-        public static void AlignCenterline(UIDocument uidoc, Document doc, double centerEl, ElementId sourcePipeElemId)
+        public static void AlignCenterline(UIDocument uidoc, Document doc, double centerEl, ElementId levelId)
         {
             //selektovanje cevi za promenu visine
-            List<Pipe> pipesToChangeHeight = new List<Pipe>();
-            pipesToChangeHeight = Selekcija.SelektovanjeCevi(uidoc, doc, "Select Pipes");
+            List<Pipe> pipesToChangeHeight = Selekcija.SelektovanjeCevi(uidoc, doc, "Select Pipes");
 
             //for each seleced pipe change centerline elevation
             TransactionGroup transGroup = new TransactionGroup(doc, "Align pipe tops");
@@ -26,11 +25,11 @@ namespace SELMEMEX.MatchPipeElevation
                 foreach (Pipe pipe in pipesToChangeHeight)
                 {
                     //setevanje reference levela
-                    pipe.get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM).Set(sourcePipeElemId);
+                    pipe.get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM).Set(levelId);
                     //setovanje krajnjeg levela ako postoji
                     if (pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM) != null)
                     {
-                        pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM).Set(sourcePipeElemId);
+                        pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM).Set(levelId);
                     }
                     //setovanje elevacije cevi
                     pipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).Set(centerEl);
@@ -40,11 +39,10 @@ namespace SELMEMEX.MatchPipeElevation
             }
             transGroup.Assimilate();
         }
-        public static void AlignBOP(UIDocument uidoc, Document doc, double bop, ElementId sourcePipeElemId)
+        public static void AlignBOP(UIDocument uidoc, Document doc, double bop, ElementId levelId)
         {
             //selektovanje cevi za promenu visine
-            List<Pipe> pipesToChangeHeight = new List<Pipe>();
-            pipesToChangeHeight = Selekcija.SelektovanjeCevi(uidoc, doc, "Select Pipes");
+            List<Pipe> pipesToChangeHeight = Selekcija.SelektovanjeCevi(uidoc, doc, "Select Pipes");
 
             //for each seleced pipe change centerline elevation   
             TransactionGroup transGroup = new TransactionGroup(doc, "Align pipe bottoms");
@@ -55,11 +53,11 @@ namespace SELMEMEX.MatchPipeElevation
                 foreach (Pipe pipe in pipesToChangeHeight)
                 {
                     //setevanje reference levela
-                    pipe.get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM).Set(sourcePipeElemId);
+                    pipe.get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM).Set(levelId);
                     //setovanje krajnjeg levela ako postoji
                     if (pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM) != null)
                     {
-                        pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM).Set(sourcePipeElemId);
+                        pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM).Set(levelId);
                     }
                     //setovanje elevacije cevi
                     pipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).Set(bop);
@@ -70,11 +68,10 @@ namespace SELMEMEX.MatchPipeElevation
 
             transGroup.Assimilate();
         }
-        public static void AlignTOP(UIDocument uidoc, Document doc, double top, ElementId sourcePipeElemId)
+        public static void AlignTOP(UIDocument uidoc, Document doc, double top, ElementId levelId)
         {
             //selektovanje cevi za promenu visine
-            List<Pipe> pipesToChangeHeight = new List<Pipe>();
-            pipesToChangeHeight = Selekcija.SelektovanjeCevi(uidoc, doc, "Select Pipes");
+            List<Pipe> pipesToChangeHeight = Selekcija.SelektovanjeCevi(uidoc, doc, "Select Pipes");
 
             //for each seleced pipe change centerline elevation   
             TransactionGroup transGroup = new TransactionGroup(doc, "Align pipe tops");
@@ -85,11 +82,11 @@ namespace SELMEMEX.MatchPipeElevation
                 foreach (Pipe pipe in pipesToChangeHeight)
                 {
                     //setevanje reference levela
-                    pipe.get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM).Set(sourcePipeElemId);
+                    pipe.get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM).Set(levelId);
                     //setovanje krajnjeg levela ako postoji
                     if (pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM) != null)
                     {
-                        pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM).Set(sourcePipeElemId);
+                        pipe.get_Parameter(BuiltInParameter.RBS_END_LEVEL_PARAM).Set(levelId);
                     }
                     //setovanje elevacije cevi
                     pipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).Set(top);

@@ -20,16 +20,16 @@ namespace SELMEMEX.MatchPipeElevation
         public View _view { get; }
         public Pipe _referencePipe { get; }
         public List<Pipe> _selectedPipes { get; }
-        public ElementId _pipeElevationId { get; }
+        public ElementId _levelId { get; }
 
-        public MatchPipeElWindow(UIApplication uiapp, UIDocument uidoc, Document doc, View view, Pipe referencePipe, ElementId pipeElevationId)
+        public MatchPipeElWindow(UIApplication uiapp, UIDocument uidoc, Document doc, View view, Pipe referencePipe, ElementId levelId)
         {
             _uiapp = uiapp;
             _uidoc = uidoc;
             _doc = doc;
             _view = view;
             _referencePipe = referencePipe;
-            _pipeElevationId = pipeElevationId;
+            _levelId = levelId;
             InitializeComponent();
             CenterToRevit(_uiapp);
         }
@@ -38,7 +38,6 @@ namespace SELMEMEX.MatchPipeElevation
             RadioButton radioButton = sender as RadioButton;
             if (radioButton != null && radioButton.IsChecked == true)
             {
-                double top = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsDouble();
                 string topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsValueString();
 
                 this.elLabel.Content = topString;
@@ -49,15 +48,13 @@ namespace SELMEMEX.MatchPipeElevation
             RadioButton radioButton = sender as RadioButton;
             if (radioButton != null && radioButton.IsChecked == true)
             {
-                double cl = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble();
-                string topString = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsValueString();
+                string clString = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsValueString();
 
-                this.elLabel.Content = topString;
+                this.elLabel.Content = clString;
             }
         }
         private void bopRadioChecked(object sender, RoutedEventArgs e)
         {
-            double bop = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsDouble();
             string bopString = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsValueString();
 
             this.elLabel.Content = bopString;
@@ -65,8 +62,8 @@ namespace SELMEMEX.MatchPipeElevation
         //centralizacija svih UI maticnom programu
         public void CenterToRevit(UIApplication uiapp)
         {
-            var mainWindowRect = new WindowInteropHelper(this);
-            mainWindowRect.Owner = uiapp.MainWindowHandle;
+            var helper = new WindowInteropHelper(this);
+            helper.Owner = uiapp.MainWindowHandle;
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
 
@@ -77,17 +74,17 @@ namespace SELMEMEX.MatchPipeElevation
             {
                 double cl = _referencePipe.get_Parameter(BuiltInParameter.RBS_OFFSET_PARAM).AsDouble();
 
-                MatchPipeElevGenerator.AlignCenterline(_uidoc, _doc, cl, _pipeElevationId);
+                MatchPipeElevGenerator.AlignCenterline(_uidoc, _doc, cl, _levelId);
             }
             else if (bop.IsChecked == true)
             {
                 double bop = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_BOTTOM_ELEVATION).AsDouble();
-                MatchPipeElevGenerator.AlignBOP(_uidoc, _doc, bop, _pipeElevationId);
+                MatchPipeElevGenerator.AlignBOP(_uidoc, _doc, bop, _levelId);
             }
             else if (top.IsChecked == true)
             {
                 double top = _referencePipe.get_Parameter(BuiltInParameter.RBS_PIPE_TOP_ELEVATION).AsDouble();
-                MatchPipeElevGenerator.AlignTOP(_uidoc, _doc, top, _pipeElevationId);
+                MatchPipeElevGenerator.AlignTOP(_uidoc, _doc, top, _levelId);
             }
         }
 
