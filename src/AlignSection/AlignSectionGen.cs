@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System;
-using System.CodeDom;
 using System.Linq;
 
 namespace SELMEMEX.AlignSection
@@ -23,10 +22,8 @@ namespace SELMEMEX.AlignSection
         public static Element WorkSection (Document doc, UIDocument uidoc)
         {
             Selection selection = uidoc.Selection;
-            Element sectionElem = null;
             Reference sectionToChange = selection.PickObject(ObjectType.Element, new SelectionFilters.SelectionFiltersGen.SectionSelectionFilter(), "Select section to align.");
-            sectionElem = doc.GetElement(sectionToChange);
-            return sectionElem;
+            return doc.GetElement(sectionToChange);
         }
         /// <summary>
         /// Returns the point at the middle parameter of the pipe's location curve. If the pipe has
@@ -43,14 +40,7 @@ namespace SELMEMEX.AlignSection
 
                 // Get the midpoint of the curve
                 double midParameter = (geomCurve.GetEndParameter(0) + geomCurve.GetEndParameter(1)) / 2;
-                XYZ midPoint = geomCurve.Evaluate(midParameter, false);
-
-                // Output the midpoint coordinates
-                double centerPX = midPoint.X;
-                double centerPY = midPoint.Y;
-                double centerPZ = midPoint.Z;
-
-                centerPoint = new XYZ(centerPX, centerPY, centerPZ);
+                centerPoint = geomCurve.Evaluate(midParameter, false);
             }
             return centerPoint;
         }
@@ -64,14 +54,7 @@ namespace SELMEMEX.AlignSection
             {
                 // Get the midpoint of the curve
                 double midParameter = (line.GetEndParameter(0) + line.GetEndParameter(1)) / 2;
-                XYZ midPoint = line.Evaluate(midParameter, false);
-
-                // Output the midpoint coordinates
-                double centerPX = midPoint.X;
-                double centerPY = midPoint.Y;
-                double centerPZ = midPoint.Z;
-
-                centerPoint = new XYZ(centerPX, centerPY, centerPZ);
+                centerPoint = line.Evaluate(midParameter, false);
             }
             return centerPoint;
         }
@@ -81,13 +64,10 @@ namespace SELMEMEX.AlignSection
         /// </summary>
         public static XYZ WorkSectionOrigin (Document doc, Element sectionElem)
         {
-            Element sectionElemHost = doc.GetElement(sectionElem.Id);
-            ElementCategoryFilter bimFilter = new ElementCategoryFilter(BuiltInCategory.OST_Views);
-            ElementId iew = sectionElemHost.GetDependentElements(bimFilter).First<ElementId>();
-            ViewSection sectionView = doc.GetElement(iew) as ViewSection;
-            XYZ origin = sectionView.Origin;
-            
-            return origin;
+            ElementCategoryFilter viewFilter = new ElementCategoryFilter(BuiltInCategory.OST_Views);
+            ElementId viewId = sectionElem.GetDependentElements(viewFilter).First<ElementId>();
+            ViewSection sectionView = doc.GetElement(viewId) as ViewSection;
+            return sectionView.Origin;
         }
         /// <summary>
         /// Returns the plan angle of the section's horizontal direction in radians, measured from
@@ -95,21 +75,20 @@ namespace SELMEMEX.AlignSection
         /// </summary>
         public static double WorkSectionAngle(Document doc, Element sectionElem)
         {
-            Element sectionElemHost = doc.GetElement(sectionElem.Id);
-            ElementCategoryFilter bimFilter = new ElementCategoryFilter(BuiltInCategory.OST_Views);
-            ElementId iew = sectionElemHost.GetDependentElements(bimFilter).First<ElementId>();
-            ViewSection sectionView = doc.GetElement(iew) as ViewSection;
+            ElementCategoryFilter viewFilter = new ElementCategoryFilter(BuiltInCategory.OST_Views);
+            ElementId viewId = sectionElem.GetDependentElements(viewFilter).First<ElementId>();
+            ViewSection sectionView = doc.GetElement(viewId) as ViewSection;
            
             XYZ viewDirection = sectionView.ViewDirection;
             XYZ upDirection = sectionView.UpDirection; 
 
             // Cross product of the view and up directions gives the direction along the section
-            XYZ normalizedViewDirection = viewDirection.CrossProduct(upDirection).Normalize();
+            XYZ sectionDirection = viewDirection.CrossProduct(upDirection).Normalize();
 
             // Project this normalized vector onto the XY plane to get the "east" direction
             // This effectively removes the Z component and normalizes the result
 
-            XYZ flatVec = new XYZ(normalizedViewDirection.X, normalizedViewDirection.Y, 0).Normalize();
+            XYZ flatVec = new XYZ(sectionDirection.X, sectionDirection.Y, 0).Normalize();
 
             // Calculate the angle to "east" (positive X-axis in Revit) from the X-axis
             // Atan2 will give us the angle in radians, where 0 is to the East

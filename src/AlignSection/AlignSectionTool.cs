@@ -53,8 +53,8 @@ namespace SELMEMEX.AlignSection
         {
           LocationCurve locCurve = detailLine.Location as LocationCurve;
           Line line = locCurve.Curve as Line;
-          XYZ pipeDirection = line.Direction;
-          angle = Math.Atan2(pipeDirection.Y, pipeDirection.X);
+          XYZ lineDirection = line.Direction;
+          angle = Math.Atan2(lineDirection.Y, lineDirection.X);
           // find midle point
           midlePoint = AlignSectionGen.LineMidlePoint(line);
           midlePointPlane = new XYZ(midlePoint.X, midlePoint.Y, 0);
@@ -64,8 +64,8 @@ namespace SELMEMEX.AlignSection
         // With no working section nothing is changed, yet the command still reports success.
         if(workSection != null)
         {
-          XYZ sectionPointPlane = AlignSectionGen.WorkSectionOrigin(doc, workSection);
-          XYZ sectionPoint = new XYZ(sectionPointPlane.X, sectionPointPlane.Y, 0);
+          XYZ sectionOrigin = AlignSectionGen.WorkSectionOrigin(doc, workSection);
+          XYZ sectionPointPlane = new XYZ(sectionOrigin.X, sectionOrigin.Y, 0);
 
           double workPlaneAngle = AlignSectionGen.WorkSectionAngle(doc, workSection);
 
@@ -85,7 +85,7 @@ namespace SELMEMEX.AlignSection
             transaction.Start();
             // The section origin is flattened to Z = 0 and so is the target, so the move is purely
             // horizontal and the section keeps its elevation.
-            XYZ moveOn = midlePointPlane - sectionPoint;
+            XYZ moveOn = midlePointPlane - sectionPointPlane;
             ElementTransformUtils.MoveElement(doc, workSection.Id, moveOn);
             workSection.Location.Rotate(rotAxis, angleToRot);
             transaction.Commit();
