@@ -7,9 +7,6 @@ using SELMEMEX.zajednicki;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
-using System.Windows.Controls;
 
 namespace SELMEMEX.EvenlyDistribute
 {
@@ -81,7 +78,6 @@ namespace SELMEMEX.EvenlyDistribute
         public static List<PipeAndDistance> MovePipesData(Document doc, View view, List<Pipe> pipes, Pipe referencePipe)
         {
             List<PipeAndDistance> PipeList = new List<PipeAndDistance>();
-            List<PipeAndDistance> orderedList = new List<PipeAndDistance>();
             
             Curve refPipeCL = GetPipeCenterline(referencePipe);
             foreach (Pipe pipe in pipes)
@@ -90,7 +86,6 @@ namespace SELMEMEX.EvenlyDistribute
                 {
                     PipeAndDistance cev = new PipeAndDistance();
                     List <DistAndMovePoint> DistAndMovePoints = new List <DistAndMovePoint>();
-                    double cevDiameter = pipe.Diameter;
                     if (view.ViewType == ViewType.FloorPlan)
                     {
                         // Because of floating-point steps, i takes about eleven values from 0 to
@@ -141,22 +136,20 @@ namespace SELMEMEX.EvenlyDistribute
                     }
                     // Keeps the sample with the smallest distance. This is the closest approach
                     // between the two centerlines.
-                    DistAndMovePoint orderedDistMoveList = DistAndMovePoints.OrderBy(item => item.distance).ToList().First<DistAndMovePoint>();
+                    DistAndMovePoint closest = DistAndMovePoints.OrderBy(item => item.distance).First<DistAndMovePoint>();
 
                     cev.pipe = pipe;
-                    cev.shortestDistance = orderedDistMoveList.distance;
-                    cev.startMovePoint = orderedDistMoveList.startMovePoint;
-                    cev.endMovePoint = orderedDistMoveList.endMovePoint;
-                    cev.origStartPoint = orderedDistMoveList.origStartPoint;
-                    cev.origEndPoint = orderedDistMoveList.origEndPoint;
+                    cev.shortestDistance = closest.distance;
+                    cev.startMovePoint = closest.startMovePoint;
+                    cev.endMovePoint = closest.endMovePoint;
+                    cev.origStartPoint = closest.origStartPoint;
+                    cev.origEndPoint = closest.origEndPoint;
                     cev.finalMovePoint = new XYZ();
                     PipeList.Add(cev);
 
                 }
             }
-            orderedList = PipeList.OrderBy(item => item.shortestDistance).ToList();
-            List<PipeAndDistance> neededOrder = orderedList;
-            return neededOrder;
+            return PipeList.OrderBy(item => item.shortestDistance).ToList();
         }
         public static PipeAndDistance ProveraOrjentacije(View view, PipeAndDistance cev, Pipe refPipe)
         {

@@ -22,8 +22,6 @@ namespace SELMEMEX.EvenlyDistribute
             View activeView = doc.ActiveView;
             try
             {
-                DisplayUnit displayunits = doc.DisplayUnitSystem;
-
                 // Only plan, drafting and section views are accepted. The other tools use the view
                 // type to pick which coordinates to flatten.
                 if (!(activeView is ViewPlan) && !(activeView is ViewDrafting) && !(activeView is ViewSection))

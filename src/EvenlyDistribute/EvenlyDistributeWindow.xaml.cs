@@ -34,27 +34,27 @@ namespace SELMEMEX.EvenlyDistribute
 
         private void ApplyDistance(object sender, RoutedEventArgs e)
         {
-            double sectionProjDepth = 0;
-            string letVal = evenDistance.Text;
+            double distance = 0;
+            string distanceText = evenDistance.Text;
             // The text is both checked and converted before the check result is used. The
             // conversion therefore runs even on input that fails the check.
-            bool proveraUnosa = zajednicki.Konverzija.UnosDobar(letVal, _doc);
-            sectionProjDepth = zajednicki.Konverzija.KrajnjaVrednost(_doc, letVal);
+            bool proveraUnosa = zajednicki.Konverzija.UnosDobar(distanceText, _doc);
+            distance = zajednicki.Konverzija.KrajnjaVrednost(_doc, distanceText);
             if (proveraUnosa)
             {
                 // A spacing of zero would stack every pipe onto the reference pipe, so it returns
                 // without saving and leaves the window open.
-                if (sectionProjDepth == 0)
+                if (distance == 0)
                 {
                     return;
                 }
 
                 // Send the value to a Document
-                zajednicki.ExtStorage.SaveEvenlyDistData(_doc, letVal);
+                zajednicki.ExtStorage.SaveEvenlyDistData(_doc, distanceText);
 
                 // Send the value to the method that distributes the pipes
 
-                EvenlyDistributeGen.EvenlyDistribute(_doc, _view, _selectedPipes, _referentPipe, sectionProjDepth);
+                EvenlyDistributeGen.EvenlyDistribute(_doc, _view, _selectedPipes, _referentPipe, distance);
             }
 
             // The window closes after invalid input as well, without moving anything.

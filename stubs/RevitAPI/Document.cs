@@ -19,7 +19,6 @@ namespace Autodesk.Revit.DB
 
         public ProjectInfo ProjectInformation { get; }
         public View ActiveView { get; set; }
-        public DisplayUnit DisplayUnitSystem => DisplayUnit.METRIC;
 
         internal IEnumerable<Element> Elements => elements;
         internal Transaction OpenTransaction { get; set; }
@@ -206,11 +205,6 @@ namespace Autodesk.Revit.DB
         public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public enum DisplayUnit
-    {
-        METRIC
     }
 
     /// <summary>The document's units: lengths are shown and typed in millimetres.</summary>
