@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using SELMEMEX.EvenlyDistribute;
-using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using SELMEMEX.zajednicki;
 using System;
@@ -34,7 +33,7 @@ namespace SELMEMEX.TagBranch
         {
             public bool HasTag { get; set; }
 
-            public Element TegElement { get; set; }
+            public Element TagElement { get; set; }
         }
         public class TagTextDim
         {
@@ -60,7 +59,6 @@ namespace SELMEMEX.TagBranch
                                                              Pipe referencePipe)
         {
             List<PipeTagDataDistance> pipeTagDataDistances = new List<PipeTagDataDistance>();
-            List<PipeTagDataDistance> sortedpipeTagDataDistances = new List<PipeTagDataDistance>();
 
             PipeTagDataDistance refPipeTag = new PipeTagDataDistance
             {
@@ -140,7 +138,6 @@ namespace SELMEMEX.TagBranch
                     // The loop always adds at least one sample, so First() cannot run on an empty
                     // list.
                     var distanceAndTag = distPoint.OrderBy(item => item.Distance)
-                                                  .ToList()
                                                   .First(); //The closest point with its diameter and description
 
                     pipeTagData.Pipe = pipe;
@@ -151,11 +148,9 @@ namespace SELMEMEX.TagBranch
                     pipeTagDataDistances.Add(pipeTagData);
                 }
             }
-            sortedpipeTagDataDistances = pipeTagDataDistances
+            return pipeTagDataDistances
                 .OrderBy(item => item.ShortestDistance)
                 .ToList();
-
-            return sortedpipeTagDataDistances;
         }
 
         /// <summary>
@@ -173,7 +168,7 @@ namespace SELMEMEX.TagBranch
 
             ImaTag imaTagInfo = new ImaTag();
             imaTagInfo.HasTag = false;
-            imaTagInfo.TegElement = null;
+            imaTagInfo.TagElement = null;
 
             if (pipeDependentElementIds.Count != 0)
             {
@@ -181,11 +176,10 @@ namespace SELMEMEX.TagBranch
                 {
                     IndependentTag independentTag = doc.GetElement(id) as IndependentTag;
 
-                    Element tag = independentTag as Element;
                     if (independentTag.Name == pipeTag.Name)
                     {
                         imaTagInfo.HasTag = true;
-                        imaTagInfo.TegElement = tag;
+                        imaTagInfo.TagElement = independentTag;
                     }
                 }
             }
@@ -203,7 +197,7 @@ namespace SELMEMEX.TagBranch
                 using (Transaction t = new Transaction(doc, "Delete existing tag"))
                 {
                     t.Start();
-                    doc.Delete(tagInfo.TegElement.Id);
+                    doc.Delete(tagInfo.TagElement.Id);
                     t.Commit();
                 }
             }
@@ -231,11 +225,6 @@ namespace SELMEMEX.TagBranch
                 //Leader za X position
                 XYZ leaderEndPosition = spotDim.LeaderEndPosition;
                 XYZ leaderShoulderPosition = spotDim.LeaderShoulderPosition;
-                XYZ leaderShoulderPositionXY = new XYZ(leaderShoulderPosition.X, leaderShoulderPosition.Y, 0);
-
-                //Nova pozicija
-                Reference hostRef = spotDim.References[0];
-                ElementId hostId = hostRef.ElementId;                
 
                 double xEnd = leaderEndPosition.X;
                 double yEnd = leaderEndPosition.Y;
@@ -392,7 +381,6 @@ namespace SELMEMEX.TagBranch
 
                     IndependentTag generatedTag = TagGen(doc, view, ptDist.Pipe, pozicija, pipeTag);                    
 
-                    BoundingBoxXYZ genTagBox = generatedTag.get_BoundingBox(view);
                     TagMoveData genTagMove = tagMoveDataGen(view, generatedTag); //inf za sortiranje
                     // A later tag outside the active crop is measured with the crop turned off, as
                     // the first one is, and the crop state is then restored.
@@ -410,18 +398,17 @@ namespace SELMEMEX.TagBranch
                 }
 
                 //vrati se dimenziji i nadji max desno i sve postavi na to mjesto
-                BoundingBoxXYZ spotDimBoundRct = spotDimension.get_BoundingBox(view);
                 maxRightDirectionValue = MaxRightCoordFromElev(view, spotDimension, offsetXr, offsetXl);
 
-                foreach (TagMoveData tagRightLoco in tagMoveData)
+                foreach (TagMoveData tagMove in tagMoveData)
                 {
                     // Moves each tag by the gap between the target coordinate and the tag's
                     // current right edge. For example, with a target of 12.0 and a right edge of
                     // 10.5, the tag moves 1.5 along RightDirection.
-                    double howMuchSpotDim = maxRightDirectionValue - tagRightLoco.RightDirection;
+                    double howMuchSpotDim = maxRightDirectionValue - tagMove.RightDirection;
                     var direction = view.RightDirection.Multiply(howMuchSpotDim);
 
-                    ElementTransformUtils.MoveElement(doc, tagRightLoco.Tag.Id, direction);
+                    ElementTransformUtils.MoveElement(doc, tagMove.Tag.Id, direction);
                 }
 
                 t.Commit();
@@ -437,9 +424,9 @@ namespace SELMEMEX.TagBranch
             TagMoveData tagdat = new TagMoveData();
             try
             {
-                BoundingBoxXYZ tet = tag.get_BoundingBox(view);
-                double maxRightDirection = tet.Max.DotProduct(view.RightDirection);
-                double minRightDirection = tet.Min.DotProduct(view.RightDirection);
+                BoundingBoxXYZ tagBox = tag.get_BoundingBox(view);
+                double maxRightDirection = tagBox.Max.DotProduct(view.RightDirection);
+                double minRightDirection = tagBox.Min.DotProduct(view.RightDirection);
 
                 tagdat.Tag = tag;
                 tagdat.RightDirection = maxRightDirection;

@@ -59,12 +59,12 @@ namespace SELMEMEX.TagBranch
                 Reference spotDimensionHost = spotDimension.References[0];
                 Pipe referencePipe = Selekcija.SelektovanaCev(doc, spotDimensionHost);                
 
-                TagBranchWindow branchTab = new TagBranchWindow(uiApp, uidoc, doc, view, pipes, referencePipe, spotDimension);
+                TagBranchWindow tagBranchWindow = new TagBranchWindow(uiApp, uidoc, doc, view, pipes, referencePipe, spotDimension);
 
                 //COMBO SELECTION FOR PIPE TAG
                 List<FamilySymbol> pipeTypeNames = PipeDim.PipeDimGen.ListaPipeTagFamilija(doc);
-                branchTab.pipeTag.ItemsSource = pipeTypeNames;
-                branchTab.pipeTag.DisplayMemberPath = "Name";
+                tagBranchWindow.pipeTag.ItemsSource = pipeTypeNames;
+                tagBranchWindow.pipeTag.DisplayMemberPath = "Name";
 
                 #region Filling from extensible storage on Project Information
                 Autodesk.Revit.DB.ExtensibleStorage.Schema schema =
@@ -82,18 +82,18 @@ namespace SELMEMEX.TagBranch
 
                         tagName= entityLs.Get<string>("TagField");
 
-                        branchTab.leftxoffset.Text = tagOffsetXl;
-                        branchTab.leftyoffset.Text = tagOffsetYl;
+                        tagBranchWindow.leftxoffset.Text = tagOffsetXl;
+                        tagBranchWindow.leftyoffset.Text = tagOffsetYl;
 
-                        branchTab.rightxoffset.Text = tagOffsetXr;
-                        branchTab.rightyoffset.Text = tagOffsetYr;
+                        tagBranchWindow.rightxoffset.Text = tagOffsetXr;
+                        tagBranchWindow.rightyoffset.Text = tagOffsetYr;
 
                         // A stored tag name that matches no loaded symbol leaves the combo
                         // selection as null.
                         if (!(tagName is null))
                         {
                             var depPipeTag = pipeTypeNames.FirstOrDefault(f => f.Name == tagName);
-                            branchTab.pipeTag.SelectedValue = depPipeTag;
+                            tagBranchWindow.pipeTag.SelectedValue = depPipeTag;
                         }
                     }
                 }
@@ -108,15 +108,15 @@ namespace SELMEMEX.TagBranch
                         verticalOffset = entityLs.Get<string>("VerticalOffset");
                         reverse = entityLs.Get<bool>("Reverse");
 
-                        branchTab.verticaloffset.Text = verticalOffset;
-                        branchTab.reverseOrder.IsChecked = reverse;
+                        tagBranchWindow.verticaloffset.Text = verticalOffset;
+                        tagBranchWindow.reverseOrder.IsChecked = reverse;
                     }
                 }
                 #endregion
 
                 // The dialog is modal, and everything it does happens before Execute returns
                 // Succeeded.
-                branchTab.ShowDialog();
+                tagBranchWindow.ShowDialog();
 
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
