@@ -109,7 +109,6 @@ namespace SELMEMEX
                 return Result.Failed;
             }
 
-            // Existing ribbon code...
             string assemblyPath = Assembly.GetExecutingAssembly().Location;
             // The icons and the Help folder are looked up next to the add-in assembly, so they
             // must be deployed beside it.
@@ -227,7 +226,7 @@ namespace SELMEMEX
             string dir = Path.GetDirectoryName(assemblyPath);
             string help = Path.Combine(dir, "Help", "help.html");
             // The anchor is appended after AbsoluteUri so the '#' is not escaped into the path.
-            string url = new Uri(help).AbsoluteUri + "#" + anchor;  // <-- anchor! 
+            string url = new Uri(help).AbsoluteUri + "#" + anchor;
             pb.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, url));
         }
     }

@@ -18,7 +18,7 @@ namespace SELMEMEX.Help
                                 + "BIM-IT is committed to providing user support and ongoing improvements for this application.\r\n" +
                                 "For support, licensing inquiries, instructions, and downloads, please visit:";
             taskDialog.MainContent = "<a href=\"https://bim-it.example\">www.bim-it.example</a>";
-            TaskDialogResult result = taskDialog.Show();
+            taskDialog.Show();
             return Result.Succeeded;
         }
         

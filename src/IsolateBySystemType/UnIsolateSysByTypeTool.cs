@@ -17,7 +17,6 @@ namespace SELMEMEX.IsolateBySystemType
             UIApplication uiapp = commandData.Application;
             Document doc = uiapp.ActiveUIDocument.Document;
             UIDocument uidoc = uiapp.ActiveUIDocument;
-            Application app = uiapp.Application;
             View activeView = doc.ActiveView;
 
             //unisolacija svih elemenata

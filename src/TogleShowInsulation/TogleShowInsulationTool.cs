@@ -24,7 +24,7 @@ namespace SELMEMEX.TogleShowInsulation
 
             try
             {
-                bool isVisible = false;
+                bool isHidden = false;
                 bool isTHI = false;
                 ElementId temporaryViewId = activeView.GetTemporaryViewPropertiesId();
                 if (temporaryViewId == activeView.Id)
@@ -39,9 +39,9 @@ namespace SELMEMEX.TogleShowInsulation
                 {
                     BuiltInCategory category = BuiltInCategory.OST_PipeInsulations;
                     ElementId categoryId = new ElementId(category);
-                    isVisible = activeView.GetCategoryHidden(categoryId);
+                    isHidden = activeView.GetCategoryHidden(categoryId);
 
-                    if (isVisible == true)
+                    if (isHidden == true)
                     {
                         using (Transaction trans = new Transaction(doc, "Show pipe insulation"))
                         {

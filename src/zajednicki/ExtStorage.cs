@@ -117,7 +117,7 @@ namespace SELMEMEX.zajednicki
                 schemaBuilder.SetSchemaName("EvenlyDistDataStorage");
 
                 // Dodaj podatke u sematu, vrednosti se salju forumlarom iz komande
-                FieldBuilder fieldverticalOffset = schemaBuilder.AddSimpleField("evenlyDist", typeof(string));
+                FieldBuilder fieldEvenlyDist = schemaBuilder.AddSimpleField("evenlyDist", typeof(string));
                 schema = schemaBuilder.Finish();
             }
 

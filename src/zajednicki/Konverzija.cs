@@ -51,11 +51,7 @@ namespace SELMEMEX.zajednicki
         /// </summary>
         public static double KrajnjaVrednost(Document doc, string vrednost)             //Ovde se otpakuje i poziva funkcija ParseInput neka...
         {
-            double konverzija = 0;
-
-            konverzija = Konverzija.ParseInputInFt(vrednost, doc);
-
-            return konverzija;
+            return Konverzija.ParseInputInFt(vrednost, doc);
         }
     }
 }

@@ -16,9 +16,7 @@ namespace SELMEMEX.zajednicki                                             //ime 
         public static Pipe SelektovanaCev(Document doc, Reference selektovanaCev)
         {
             // Returns null when the referenced element is not a Pipe.
-            Pipe stiriRadnoNad = doc.GetElement(selektovanaCev) as Pipe;
-
-            return stiriRadnoNad;
+            return doc.GetElement(selektovanaCev) as Pipe;
         }
 
         /// <summary>

@@ -40,7 +40,6 @@ namespace Autodesk.Revit.UI
         }
 
         public UIDocument ActiveUIDocument { get; }
-        public ApplicationServices.Application Application { get; } = new ApplicationServices.Application();
         public IntPtr MainWindowHandle => IntPtr.Zero;
     }
 
